@@ -67,7 +67,7 @@ namespace WindowsFormsApplication3
         {
             this.excelPath = excelPath;
 
-            imagePath = excelPath.Substring(0, excelPath.LastIndexOf("\\")) + "\\img";
+            imagePath = excelPath.Substring(0, excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "\\img";
 
 
             excelLineArray = new List<string>();//shift-jis

@@ -69,7 +69,7 @@ namespace WindowsFormsApplication3
             _commonId = commonId;
             _directorytype = adddirectorytype;
             this.excelPath = excelPath;
-            imagePath = excelPath.Substring(0, excelPath.LastIndexOf(@"\")) + @"\img";
+            imagePath = excelPath.Substring(0, excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + @"\img";
 
             csvopen_check("Shift_JIS");
             getcanmHeader();
