@@ -34,36 +34,37 @@ namespace WindowsFormsApplication3
                 return;
             }
 
-            string imageCut = imageCutCheckBox.Checked ? "true" : "false";
-
-            if (folderRadioButton.Checked)
-            {
-                var folderProgress = new NoisyProgressbarForm(directoryId, directoryType, path, serverType, memoTextBox.Text, imageCut, manualOcr, ocrLanguage) { authInfo = authInfo };
-                folderProgress.Show();
-                folderProgress.ProgresfolderSend();
-                return;
-            }
-
             //CSV の内容を確認
-            var csvChecker = new CsvCheckerClass();
-            switch (csvChecker.ExcelClass(path))
+            if (fileRadioButton.Checked)
             {
-                case "noaccess":
-                    MessageBox.Show("ファイルを開けません。\nほかのアプリケーションで開いていないかご確認ください。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                var csvChecker = new CsvCheckerClass();
+                switch (csvChecker.ExcelClass(path))
+                {
+                    case "noaccess":
+                        MessageBox.Show("ファイルを開けません。\nほかのアプリケーションで開いていないかご確認ください。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return;
+                    case "NG":
+                        MessageBox.Show("氏名（姓）・氏名（名）の列がありません。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return;
+                }
+                if (!csvChecker.column_value())
+                {
+                    MessageBox.Show(csvChecker.EroorMessage, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
-                case "NG":
-                    MessageBox.Show("氏名（姓）・氏名（名）の列がありません。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return;
-            }
-            if (!csvChecker.column_value())
-            {
-                MessageBox.Show(csvChecker.EroorMessage, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                return;
+                }
             }
 
-            var fileProgress = new NoisyProgressbarForm(directoryId, directoryType, path, serverType, memoTextBox.Text, imageCut, manualOcr, ocrLanguage) { authInfo = authInfo };
-            fileProgress.Show();
-            fileProgress.ProgresfileSend();
+            string imageCut = imageCutCheckBox.Checked ? "true" : "false";
+            var progressbarForm = new NoisyProgressbarForm(directoryId, directoryType, path, serverType, memoTextBox.Text, imageCut, manualOcr, ocrLanguage) { authInfo = authInfo };
+            progressbarForm.Show();
+            if (fileRadioButton.Checked)
+            {
+                progressbarForm.ProgresfileSend();
+            }
+            else
+            {
+                progressbarForm.ProgresfolderSend();
+            }
         }
 
         private void sourceRadioButton_CheckedChanged(object sender, EventArgs e)
