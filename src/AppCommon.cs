@@ -23,10 +23,8 @@ namespace WindowsFormsApplication3
             MemoryStream stream = new MemoryStream();
             binaryFormat.Serialize(stream, data);
 
-            var str = Encoding.UTF8.GetString(stream.ToArray());
-
-            // バイト列に戻して暗号化
-            var data2 = sjisEnc.GetBytes(str);
+            // シリアライズしたバイト列をそのまま暗号化（文字列を経由すると UTF-8 でないバイトが失われる）
+            var data2 = stream.ToArray();
             for (int i = 0; i < data2.Length; i++)
             {
                 data2[i] ^= 0x35;
@@ -47,9 +45,8 @@ namespace WindowsFormsApplication3
                 data[i] ^= 0x35;
             }
 
-            string rtn = sjisEnc.GetString(data);
-
-            MemoryStream stream2 = new MemoryStream(Encoding.UTF8.GetBytes(rtn));
+            // 以前の形式（UTF-8 の文字列として Shift_JIS で保存）では、ヘッダーの 0xFF が '?' になっている
+            MemoryStream stream2 = new MemoryStream(data[5] == 0xFF ? data : Encoding.UTF8.GetBytes(sjisEnc.GetString(data)));
             var result = (PACASettings)new BinaryFormatter().Deserialize(stream2);
             stream2.Dispose();
             stream2.Close();
@@ -63,7 +60,7 @@ namespace WindowsFormsApplication3
         /// <param name="errormessage"></param>
         public static bool IsErrorProxy(string errormessage)
         {
-            return (0 < errormessage.IndexOf("407"));
+            return (0 <= errormessage.IndexOf("407"));
         }
     }
 }

@@ -598,9 +598,8 @@ namespace WindowsFormsApplication3
                 byteLoad[i] ^= 0x35; /* キー0x35で復号 */
             }
 
-            String stringLoad = sjisEnc.GetString(byteLoad);
-
-            MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(stringLoad));
+            // 以前の形式（UTF-8 の文字列として Shift_JIS で保存）では、ヘッダーの 0xFF が '?' になっている
+            MemoryStream memoryStream = new MemoryStream(byteLoad[5] == 0xFF ? byteLoad : Encoding.UTF8.GetBytes(sjisEnc.GetString(byteLoad)));
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SettingsBinder();
             settings = (PACASettings)formatter.Deserialize(memoryStream);
