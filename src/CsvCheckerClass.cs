@@ -78,6 +78,11 @@ namespace WindowsFormsApplication3
                 return "noaccess";
             }
 
+            if (lastRow == 0)
+            {
+                return "NG";
+            }
+
             getcanmHeader();
 
 
@@ -184,6 +189,7 @@ namespace WindowsFormsApplication3
                     System.Threading.Tasks.Task.Delay(1000).Wait();
                     if (i == 10)
                     {
+                        parser.Dispose();
                         return false;
                     }
                     continue;
@@ -192,7 +198,7 @@ namespace WindowsFormsApplication3
                 break;
             }
 
-            lastColumn = (excelLineArray[0].Split(','))==null?0:excelLineArray[0].Split(',').Length;
+            lastColumn = excelLineArray.Count == 0 ? 0 : excelLineArray[0].Split(',').Length;
             parser.Dispose();
             parser.Close();
 
@@ -402,6 +408,19 @@ namespace WindowsFormsApplication3
 
 
         /// <summary>
+        /// CSV の1行を列に分ける。ダブルクォーテーションで囲まれたカンマでは分けず、ヘッダーより少ない列は空文字とする
+        /// </summary>
+        internal static string[] SplitRow(string line, int columnCount)
+        {
+            var fields = new List<string>(Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)"));
+            while (fields.Count < columnCount)
+            {
+                fields.Add("");
+            }
+            return fields.ToArray();
+        }
+
+        /// <summary>
         /// CSVの項目をチェックする。
         /// </summary>
         public bool column_value()
@@ -418,13 +437,13 @@ namespace WindowsFormsApplication3
             }
 
 
-            for (int i = 1; i <= csv_file_gyou; i++)
+            for (int i = 1; i < lastRow; i++)
             {
-                lines = excelLineArray[i].Split(',');
+                lines = SplitRow(excelLineArray[i], lastColumn);
                 int line = i + 1;
 
                 //<!--氏名（姓）- - 氏名（名）-->
-                if (nameseiColumn != null || namemaiColumn != null)
+                if (nameseiColumn != null && namemaiColumn != null)
                 {
                     string txt1 = "";
 
@@ -432,7 +451,7 @@ namespace WindowsFormsApplication3
                     txt1 += " ";
                     txt1 += lines[namemaiColumn.Value].Trim('"');
 
-                    if (50 <= (txt1.Length))
+                    if (50 < (txt1.Length))
                     {
                         returnvalue = false;
 
@@ -468,7 +487,7 @@ namespace WindowsFormsApplication3
                         Microsoft.VisualBasic.VbStrConv.Wide, 1041);
 
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -483,7 +502,7 @@ namespace WindowsFormsApplication3
                     Regex _reg = new Regex(@"[^0-9#*+,;\-]");
                     txt1 = _reg.Replace(txt1, "");
 
-                    if (20 <= txt1.Length)
+                    if (20 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -498,7 +517,7 @@ namespace WindowsFormsApplication3
                     Regex _reg = new Regex(@"[^0-9#*+,;\-]");
                     txt1 = _reg.Replace(txt1, "");
 
-                    if (20 <= txt1.Length)
+                    if (20 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -513,7 +532,7 @@ namespace WindowsFormsApplication3
                     Regex _reg = new Regex(@"[^0-9#*+,;\-]");
                     txt1 = _reg.Replace(txt1, "");
 
-                    if (20 <= txt1.Length)
+                    if (20 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -528,7 +547,7 @@ namespace WindowsFormsApplication3
                     Regex _reg = new Regex(@"[^0-9#*+,;\-]");
                     txt1 = _reg.Replace(txt1, "");
 
-                    if (20 <= txt1.Length)
+                    if (20 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -541,7 +560,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[email1Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -554,7 +573,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[email2Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -567,7 +586,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[companyNameColumn.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -583,7 +602,7 @@ namespace WindowsFormsApplication3
                     txt1 = Microsoft.VisualBasic.Strings.StrConv(txt1,
                         Microsoft.VisualBasic.VbStrConv.Wide, 1041);
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -598,7 +617,7 @@ namespace WindowsFormsApplication3
                     Regex _reg = new Regex(@"[^0-9#*+,;\-]");
                     txt1 = _reg.Replace(txt1, "");
 
-                    if (20 <= txt1.Length)
+                    if (20 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -611,7 +630,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[companyZipCodeColumn.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (10 <= txt1.Length)
+                    if (10 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -635,7 +654,7 @@ namespace WindowsFormsApplication3
                         txt1 += lines[companyAddress1Column3.Value].Trim('"');
                     }
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -648,7 +667,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[companyAddress2Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -661,7 +680,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[departmentNameColumn.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -674,7 +693,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[departmentZipCodeColumn.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (10 <= txt1.Length)
+                    if (10 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -698,7 +717,7 @@ namespace WindowsFormsApplication3
                         txt1 += lines[departmentAddress1Column3.Value].Trim('"');
                     }
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -711,7 +730,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[departmentAddress2Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -724,7 +743,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[positionColumn.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (50 <= txt1.Length)
+                    if (50 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -737,7 +756,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[url3Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (200 <= txt1.Length)
+                    if (200 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -750,7 +769,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[url2Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (200 <= txt1.Length)
+                    if (200 < txt1.Length)
                     {
                         returnvalue = false;
 
@@ -763,7 +782,7 @@ namespace WindowsFormsApplication3
                     string txt1 = lines[memo1Column.Value];
                     txt1 = txt1.Trim('"');
 
-                    if (500 <= txt1.Length)
+                    if (500 < txt1.Length)
                     {
                         returnvalue = false;
 

@@ -81,9 +81,9 @@ namespace WindowsFormsApplication3
         {
             importfail.ExcelClass(_importPath, _commonId, _adddirectorytype);
 
-            // The first line of the import file is not counted, so a file of 11 lines gives 10
-            // records to send and a progress maximum of 10.
-            progresbar_max = System.IO.File.ReadAllLines(_importPath).Length-1;
+            // The header line is not counted, so a file of a header and 10 records gives 10 records
+            // to send and a progress maximum of 10.
+            progresbar_max = importfail.lastRow - 1;
 
             // プログレスバーの初期設定 
             this.progressBar1.Minimum = 0;

@@ -24,7 +24,7 @@ namespace WindowsFormsApplication3
         private static string _commonId;
         private static string _directorytype;
         private static string _filetype;
-        int lastRow;
+        internal int lastRow;
         int lastColumn;
         int? companyNameColumn;
         int? companyNameKanaColumn;
@@ -353,13 +353,13 @@ namespace WindowsFormsApplication3
             }
                 
                 
-            string[] data = excelLineArray[adddirectory_count].ToString().Split(',');
+            string[] data = CsvCheckerClass.SplitRow(excelLineArray[adddirectory_count].ToString(), lastColumn);
 
 
             string name = "";
             string nameKana = "";
 
-            if (nameseiColumn != null || namemaiColumn != null)
+            if (nameseiColumn != null && namemaiColumn != null)
             {
                 name = data[nameseiColumn.Value].Trim('"');
                 name += " ";                            // 氏名 姓名間に半角スペースを挿入する
@@ -478,12 +478,6 @@ namespace WindowsFormsApplication3
                 MyMultipartFormData.Add(new StringContent(companyAddress2), @"companyAddress2");
             }
 
-            if (departmentNameColumn != null)
-            {
-                var departmentName = data[departmentNameColumn.Value].Trim('"');
-                MyMultipartFormData.Add(new StringContent(departmentName), @"departmentName");
-            }
-
             if (departmentZipCodeColumn != null)
             {
                 var departmentZipCode = data[departmentZipCodeColumn.Value].Trim('"');
@@ -510,12 +504,6 @@ namespace WindowsFormsApplication3
             {
                 var departmentAddress2 = data[departmentAddress2Column.Value].Trim('"');
                 MyMultipartFormData.Add(new StringContent(departmentAddress2), @"departmentAddress2");
-            }
-
-            if (positionColumn != null)
-            {
-                var position = data[positionColumn.Value].Trim('"');
-                MyMultipartFormData.Add(new StringContent(position), @"position");
             }
 
             DateTime dt = DateTime.Now;

@@ -36,6 +36,24 @@ namespace WindowsFormsApplication3.Tests
         }
 
         [Fact]
+        public void QuotedCommasShortRowsAndATrailingBlankLineAreRead()
+        {
+            Ui.Run(() =>
+            {
+                var csv = Ui.WriteCsv(Ui.TempFolder(), Encoding.GetEncoding("Shift_JIS"), new[]
+                {
+                    "氏名（姓）,氏名（名）,メモ,〒(A)",
+                    "山田,太郎,\"午後は不在,03-1234-5678\"",
+                    "",
+                });
+                var checker = new CsvCheckerClass();
+                Assert.Equal("OK", checker.ExcelClass(csv));
+
+                Assert.True(checker.column_value(), checker.EroorMessage);
+            });
+        }
+
+        [Fact]
         public void TooLongAndEmptyNamesAreReportedByLine()
         {
             Ui.Run(() =>
@@ -43,7 +61,7 @@ namespace WindowsFormsApplication3.Tests
                 var csv = Ui.WriteCsv(Ui.TempFolder(), Encoding.GetEncoding("Shift_JIS"), new[]
                 {
                     "氏名（姓）,氏名（名）",
-                    new string('長', 30) + "," + new string('名', 19),
+                    new string('長', 30) + "," + new string('名', 20),
                     ",",
                     "山田,太郎",
                 });

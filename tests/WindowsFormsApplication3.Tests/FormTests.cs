@@ -59,8 +59,8 @@ namespace WindowsFormsApplication3.Tests
             Ui.Run(() =>
             {
                 var folder = Ui.TempFolder();
-                var csv = Ui.WriteCsv(folder, Encoding.GetEncoding("Shift_JIS"), new[] { "氏名（姓）,氏名（名）,社名", "佐藤,一郎,佐藤物産", "高橋,次郎,高橋建設" },
-                    "佐藤 一郎@佐藤物産.jpg", "高橋次郎@高橋建設.jpg");
+                var csv = Ui.WriteCsv(folder, Encoding.GetEncoding("Shift_JIS"), new[] { "氏名（姓）,氏名（名）,社名", "佐藤,一郎,佐藤物産", "高橋,次郎,高橋建設", "鈴木,花子,\"鈴木商店, 本店\"", "" },
+                    "佐藤 一郎@佐藤物産.jpg", "高橋次郎@高橋建設.jpg", "鈴木 花子@鈴木商店, 本店.jpg");
                 var form = SelectCommonDirectory(new NoisySelectForm { authInfo = server.AuthInfo() }, "c1");
                 form.pathTextBox.Text = csv;
                 form.memoTextBox.Text = "展示会";
@@ -68,7 +68,7 @@ namespace WindowsFormsApplication3.Tests
                 Send(form);
 
                 var cards = server.Cards("common", "c1").Where(card => ((string)card["memo1"]).EndsWith("\n展示会")).ToList();
-                Assert.Equal(new[] { "佐藤 一郎@佐藤物産.jpg", "高橋次郎@高橋建設.jpg" }, cards.Select(card => (string)card["bigImage"]).OrderBy(name => name));
+                Assert.Equal(new[] { "佐藤 一郎@佐藤物産.jpg", "鈴木 花子@鈴木商店, 本店.jpg", "高橋次郎@高橋建設.jpg" }, cards.Select(card => (string)card["bigImage"]).OrderBy(name => name));
                 Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(folder, "img")));
                 Assert.False(File.Exists(csv));
             });
