@@ -260,9 +260,9 @@ namespace WindowsFormsApplication3
                 contentList.Add(streamContent, "bigImage", filenm);
 
                 var message = await new PacdApiClient().SendBizCardAsync(authInfo.HostName, contentList);
-                // Any response that contains "OK" anywhere counts as success, and the source image
-                // is then deleted.
-                if (0 <= message.IndexOf("OK"))
+                // Only an answer whose result is OK counts as success, and the source image is then
+                // deleted.
+                if (System.Text.RegularExpressions.Regex.IsMatch(message, "\"result\"\\s*:\\s*\"OK\""))
                 {
                     resltok += 1;
                     File.Delete(files[i - 1]);

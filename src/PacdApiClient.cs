@@ -110,8 +110,8 @@ namespace WindowsFormsApplication3
                         Logs.debug(error.GetType().Name);
                         Logs.debug(error.Message);
                         Logs.debug($"##############################");
-                        // Callers treat any string containing "OK" as success, so an exception
-                        // type name must never contain "OK".
+                        // Callers count only an answer whose result is OK as success, so an
+                        // exception type name is a failure.
                         return error.GetType().Name;
 
                     }
@@ -245,8 +245,6 @@ namespace WindowsFormsApplication3
         {
             var client = (handler == null) ? new HttpClient() : new HttpClient(handler, disposeHandler);
             client.DefaultRequestHeaders.Add("User-Agent", "PACA");
-            // TimeSpan.Add returns a new value and this result is discarded, so the client keeps
-            // its default timeout.
             client.Timeout.Add(TimeSpan.FromMinutes(1));
             return client;
         }

@@ -144,8 +144,8 @@ namespace WindowsFormsApplication3
                 multipartContent.Add(streamContent, "bigImage", _filename);
 
                 var response = await new PacdApiClient().SendBizCardAsync(authInfo.HostName, multipartContent);
-                // Any response containing "OK" anywhere counts as success.
-                if (response.IndexOf("OK") >= 0)
+                // Only an answer whose result is OK counts as success.
+                if (System.Text.RegularExpressions.Regex.IsMatch(response, "\"result\"\\s*:\\s*\"OK\""))
                 {
                     //送信が成功した場合
                     resltok ++;

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using WindowsFormsApplication3.Proxy;
 using Xunit;
@@ -120,6 +122,49 @@ namespace WindowsFormsApplication3.Tests
                 Assert.Equal(2, cards.Count);
                 Assert.All(cards, card => Assert.Equal("p1/en/false", card["personalDirectoryNameId"] + "/" + card["language"] + "/" + card["manualOcr"]));
                 Assert.Empty(Directory.GetFiles(folder));
+            });
+        }
+
+        [Fact]
+        public void ImagesRefusedWithAReasonThatContainsOKAreKept()
+        {
+            Ui.Run(() =>
+            {
+                // A service that refuses every card, with a reason that happens to contain the letters OK.
+                var url = "http://127.0.0.1:" + PacdServer.FreePort() + "/";
+                using (var listener = new HttpListener())
+                {
+                    listener.Prefixes.Add(url);
+                    listener.Start();
+                    Task.Run(() =>
+                    {
+                        while (true)
+                        {
+                            var context = listener.GetContext();
+                            var answer = Encoding.UTF8.GetBytes("{\"result\":\"NG\",\"reason\":\"TOKEN が無効です\"}");
+                            context.Response.OutputStream.Write(answer, 0, answer.Length);
+                            context.Response.Close();
+                        }
+                    });
+                    var folder = Ui.TempFolder();
+                    var image = Path.Combine(folder, "refused.jpg");
+                    File.WriteAllBytes(image, Ui.Jpeg());
+                    var authInfo = new AuthInfo { HostName = url.TrimEnd('/'), UserID = PacdServer.UserID, Password = PacdServer.Password, OcrTypes = "" };
+
+                    using (Ui.CloseMessageBoxes())
+                    {
+                        var folderForm = new NoisyProgressbarForm("c1", "common", folder, "cloud", "", "false", "", "") { authInfo = authInfo };
+                        folderForm.Show();
+                        folderForm.ProgresfolderSend();
+                        Ui.Pump(() => folderForm.IsDisposed);
+                        Assert.True(File.Exists(image), "the folder send deleted a refused image");
+
+                        var silentForm = new SilentProgressbarForm(new[] { "WindowsFormsApplication3.exe", image }, "c1", "common", "cloud", "", "") { authInfo = authInfo };
+                        silentForm.Show();
+                        Ui.Pump(() => silentForm.IsDisposed);
+                        Assert.True(File.Exists(image), "the command-line send deleted a refused image");
+                    }
+                }
             });
         }
 
