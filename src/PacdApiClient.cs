@@ -245,7 +245,7 @@ namespace WindowsFormsApplication3
         {
             var client = (handler == null) ? new HttpClient() : new HttpClient(handler, disposeHandler);
             client.DefaultRequestHeaders.Add("User-Agent", "PACA");
-            client.Timeout.Add(TimeSpan.FromMinutes(1));
+            client.Timeout = client.Timeout.Add(TimeSpan.FromMinutes(1));
             return client;
         }
 

@@ -136,9 +136,7 @@ namespace WindowsFormsApplication3
             catch (Exception error)
             {
                 Logs.debug(error.GetType().Name);
-                // Exceptions thrown by FileInfo often have no inner exception, so this line can
-                // throw a NullReferenceException out of the catch.
-                Logs.debug(error.InnerException.Message);
+                Logs.debug(error.InnerException?.Message);
                 return false;
             }
         }
