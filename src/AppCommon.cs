@@ -62,5 +62,13 @@ namespace WindowsFormsApplication3
         {
             return (0 <= errormessage.IndexOf("407"));
         }
+
+        /// <summary>
+        /// 名刺登録の応答の result が OK か（拒否の理由やエラー名に OK の文字があっても成功としない）
+        /// </summary>
+        public static bool IsResultOK(string answer)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(answer, "\"result\"\\s*:\\s*\"OK\"");
+        }
     }
 }

@@ -262,7 +262,7 @@ namespace WindowsFormsApplication3
                 var message = await new PacdApiClient().SendBizCardAsync(authInfo.HostName, contentList);
                 // Only an answer whose result is OK counts as success, and the source image is then
                 // deleted.
-                if (System.Text.RegularExpressions.Regex.IsMatch(message, "\"result\"\\s*:\\s*\"OK\""))
+                if (AppCommon.IsResultOK(message))
                 {
                     resltok += 1;
                     File.Delete(files[i - 1]);

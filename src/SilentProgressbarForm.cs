@@ -145,7 +145,7 @@ namespace WindowsFormsApplication3
 
                 var response = await new PacdApiClient().SendBizCardAsync(authInfo.HostName, multipartContent);
                 // Only an answer whose result is OK counts as success.
-                if (System.Text.RegularExpressions.Regex.IsMatch(response, "\"result\"\\s*:\\s*\"OK\""))
+                if (AppCommon.IsResultOK(response))
                 {
                     //送信が成功した場合
                     resltok ++;
