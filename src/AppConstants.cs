@@ -12,7 +12,7 @@ namespace WindowsFormsApplication3
         } = { ".jpg", ".jpeg" };
 
 
-        //写経の場所
+        //設定ファイルの場所
         public static string ApplicationPropertyPath
         {
             get;
@@ -45,7 +45,7 @@ namespace WindowsFormsApplication3
         } = "/wpb/scanapi/listEditableCommonDirectoryName.do";
 
         //個人の部署取得
-        public static string ScanPersonalSerarchDirectoryURL
+        public static string ScanPersonalSearchDirectoryURL
         {
             get;
         } = "/wpb/scanapi/listPersonalDirectoryName.do";

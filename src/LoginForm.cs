@@ -93,7 +93,7 @@ namespace WindowsFormsApplication3
             };
 
             loginButton.Enabled = false;
-            PacdLoginResponse pacdLoginResponse = await new PacdApiClient().LoginAysnc(hostNameTextBox.Text, userIdTextBox.Text, passwordTextBox.Text, proxy);
+            PacdLoginResponse pacdLoginResponse = await new PacdApiClient().LoginAsync(hostNameTextBox.Text, userIdTextBox.Text, passwordTextBox.Text, proxy);
             loginButton.Enabled = true;
 
             if (pacdLoginResponse?.Result == "OK")

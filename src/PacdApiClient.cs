@@ -18,7 +18,7 @@ namespace WindowsFormsApplication3
     public class PacdApiClient
     {
         //パパッと！名刺取りこみくんログイン処理ラッパー
-        public async Task<PacdLoginResponse> LoginAysnc(string hostname, string userid, string password, ProxySettingDate proxyinfo = null)
+        public async Task<PacdLoginResponse> LoginAsync(string hostname, string userid, string password, ProxySettingDate proxyinfo = null)
         {
             // ログイン
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
@@ -51,13 +51,11 @@ namespace WindowsFormsApplication3
                     {
                         string uri = hostname + AppConstants.ScanLoginURL;
 
-                        var res1 = await client.PostAsync(uri, new FormUrlEncodedContent(form));
-                        var responseContent = await res1.Content.ReadAsStringAsync();
+                        var response = await client.PostAsync(uri, new FormUrlEncodedContent(form));
+                        var responseContent = await response.Content.ReadAsStringAsync();
                         // A non-JSON body throws here and is caught below, returning Result ERROR
                         // with the parser's message as Reason.
-                        var authRes = JsonConvert.DeserializeObject<PacdLoginResponse>(responseContent);
-
-                        return authRes;
+                        return JsonConvert.DeserializeObject<PacdLoginResponse>(responseContent);
                     }
                     catch (HttpRequestException error)
                     {
@@ -95,8 +93,8 @@ namespace WindowsFormsApplication3
 
                         //リクエストログ表示
                         Logs.debug("### 名刺画像のみ送信 ###");
-                        Logs.debug($"{response.ToString()}");
-                        Logs.debug($"{response.Content.ToString()}");
+                        Logs.debug($"{response}");
+                        Logs.debug($"{response.Content}");
                         // The body is read once here for logging and again for the return value;
                         // both reads yield the same text.
                         Logs.debug($"{await response.Content.ReadAsStringAsync()}");
@@ -152,7 +150,7 @@ namespace WindowsFormsApplication3
         }
 
         //パパッと！名刺取りこみくんの検索可能な共有電話帳一覧リストを取得
-        public async Task<string> ListCommonDirectoryAsynce(string hostname, string userid, string password)
+        public async Task<string> ListCommonDirectoryAsync(string hostname, string userid, string password)
         {
             using (var handler = GetHttpClientHandlers())
             {
@@ -173,7 +171,7 @@ namespace WindowsFormsApplication3
                         string uri = hostname + AppConstants.ScanCommonSearchDirectoryURL;
 
                         // Credentials are sent with every call rather than relying on a session
-                        // from LoginAysnc.
+                        // from LoginAsync.
                         var response = await client.PostAsync(uri, content);
 
                         Logs.debug("### 登録可能共有電話帳一覧 ###");
@@ -217,7 +215,7 @@ namespace WindowsFormsApplication3
                     try
                     {
                         //パパッと！名刺取りこみくん 個人別電話帳の取得 API URI
-                        string uri = hostname + AppConstants.ScanPersonalSerarchDirectoryURL;
+                        string uri = hostname + AppConstants.ScanPersonalSearchDirectoryURL;
 
                         var response = await client.PostAsync(uri, content);
                         // Unlike the common-directory call, this one does not log the response

@@ -147,7 +147,7 @@ namespace WindowsFormsApplication3
 
             try
             {
-                return await apiClient.LoginAysnc(settings.Hostname, settings.UserID, settings.Password, null);
+                return await apiClient.LoginAsync(settings.Hostname, settings.UserID, settings.Password, null);
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
             {

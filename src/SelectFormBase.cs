@@ -75,7 +75,7 @@ namespace WindowsFormsApplication3
                 }
                 else
                 {
-                    var json = await apiClient.ListCommonDirectoryAsynce(authInfo.HostName, authInfo.UserID, authInfo.Password);
+                    var json = await apiClient.ListCommonDirectoryAsync(authInfo.HostName, authInfo.UserID, authInfo.Password);
                     directoryComboBox.Items.AddRange(JsonConvert.DeserializeObject<List<CommonDirectoryClass>>(json).ToArray());
                 }
             }

@@ -28,9 +28,9 @@ namespace WindowsFormsApplication3.Tests
         {
             var client = new PacdApiClient();
 
-            var ok = await client.LoginAysnc(server.Url, PacdServer.UserID, PacdServer.Password);
-            var ng = await client.LoginAysnc(server.Url, PacdServer.UserID, "wrong");
-            var error = await client.LoginAysnc("http://127.0.0.1:" + PacdServer.FreePort(), PacdServer.UserID, PacdServer.Password);
+            var ok = await client.LoginAsync(server.Url, PacdServer.UserID, PacdServer.Password);
+            var ng = await client.LoginAsync(server.Url, PacdServer.UserID, "wrong");
+            var error = await client.LoginAsync("http://127.0.0.1:" + PacdServer.FreePort(), PacdServer.UserID, PacdServer.Password);
 
             Assert.Equal("OK", ok.Result);
             Assert.Equal("ja,en", ok.ocrTypes);
@@ -52,10 +52,10 @@ namespace WindowsFormsApplication3.Tests
             ProxySetting.SaveToBinaryFile(ProxySetting.JsonSerialize(new ProxySettingDate { IsProxy = true, ProxyHostName = "127.0.0.1", ProxyProtID = PacdServer.FreePort().ToString() }));
             try
             {
-                var answer = await new PacdApiClient().ListCommonDirectoryAsynce(url, PacdServer.UserID, PacdServer.Password);
+                var answer = await new PacdApiClient().ListCommonDirectoryAsync(url, PacdServer.UserID, PacdServer.Password);
 
                 Assert.Contains("Exception", answer);
-                Assert.Equal("OK", (await new PacdApiClient().LoginAysnc(url, PacdServer.UserID, PacdServer.Password, new ProxySettingDate())).Result);
+                Assert.Equal("OK", (await new PacdApiClient().LoginAsync(url, PacdServer.UserID, PacdServer.Password, new ProxySettingDate())).Result);
             }
             finally
             {
@@ -68,7 +68,7 @@ namespace WindowsFormsApplication3.Tests
         {
             var client = new PacdApiClient();
 
-            var common = JsonConvert.DeserializeObject<List<CommonDirectoryClass>>(await client.ListCommonDirectoryAsynce(server.Url, PacdServer.UserID, PacdServer.Password));
+            var common = JsonConvert.DeserializeObject<List<CommonDirectoryClass>>(await client.ListCommonDirectoryAsync(server.Url, PacdServer.UserID, PacdServer.Password));
             var personal = JsonConvert.DeserializeObject<List<PersonalDirectoryClass>>(await client.ListPersonalDirectoryAsync(server.Url, PacdServer.UserID, PacdServer.Password));
 
             Assert.Equal(new[] { "c1:営業部", "c2:総務部" }, common.ConvertAll(d => d.id + ":" + d.name));
