@@ -7,12 +7,12 @@ namespace WindowsFormsApplication3
 {
     /// <summary>
     /// 一般設定とプロキシ設定を入力してログインする。
-    /// formFlag が true（起動時）はログイン後に選択画面を開き、false（選択画面の一般設定から）は
+    /// openedAtStartup が true（起動時）はログイン後に選択画面を開き、false（選択画面の一般設定から）は
     /// authInfo を渡して DialogResult.OK で閉じる。
     /// </summary>
     public class LoginForm : Form
     {
-        public bool formFlag { get; set; }
+        public bool openedAtStartup { get; set; }
         public AuthInfo authInfo { get; set; }
 
         private System.ComponentModel.IContainer components = null;
@@ -110,7 +110,7 @@ namespace WindowsFormsApplication3
 
                 authInfo = new AuthInfo() { HostName = hostNameTextBox.Text, UserID = userIdTextBox.Text, Password = passwordTextBox.Text, OcrTypes = pacdLoginResponse.ocrTypes };
 
-                if (formFlag)
+                if (openedAtStartup)
                 {
                     Hide();
                     // 引数（画像ファイル）付きで起動された場合はサイレント送信
@@ -143,7 +143,7 @@ namespace WindowsFormsApplication3
         //起動時のログイン画面をユーザーが閉じた場合は終了
         private void LoginForm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            if (formFlag && e.CloseReason == CloseReason.UserClosing)
+            if (openedAtStartup && e.CloseReason == CloseReason.UserClosing)
             {
                 Application.Exit();
             }

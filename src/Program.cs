@@ -26,7 +26,7 @@ namespace WindowsFormsApplication3
             var authInfo = new AuthInfo();
 
             // Runs on every start, but only creates the desktop shortcut when it is missing.
-            shutcaut();
+            CreateShortcut();
 
             FormType formType;
 
@@ -95,8 +95,7 @@ namespace WindowsFormsApplication3
             switch (formType)
             {
                 case FormType.LoginForm:
-                    // formFlag marks that the login form was opened at startup.
-                    loginForm = new LoginForm() { formFlag = true };/*どのタイミングの起動か記憶*/
+                    loginForm = new LoginForm() { openedAtStartup = true };/*どのタイミングの起動か記憶*/
                     break;
                 case FormType.NoisySelectForm:
                     noisySelectForm = new NoisySelectForm() { authInfo = authInfo, isAutoLoggedIn = true };
@@ -125,13 +124,11 @@ namespace WindowsFormsApplication3
         /// <returns>True : Setting.pdファイルは存在するが、サイズが0  False: 0以外</returns>
         private static bool SettingFileSizeCheck()
         {
-            string filepath = AppConstants.ApplicationPropertyPath;
-
             try
             {
                 // A zero-length settings file is treated like a missing one so the user is sent to
                 // sign in.
-                return new FileInfo(filepath).Length == 0 ? true : false;
+                return new FileInfo(AppConstants.ApplicationPropertyPath).Length == 0;
             }
             catch (Exception error)
             {
@@ -158,7 +155,7 @@ namespace WindowsFormsApplication3
         /// <summary>
         /// 初回起動時のみショートカットを作成します
         /// </summary>
-        static void shutcaut()
+        static void CreateShortcut()
         {
             // The shortcut's existence is the only marker of first run; deleting it recreates it
             // on the next start.

@@ -93,7 +93,7 @@ namespace WindowsFormsApplication3
         //一般設定を開き、ログインし直した場合は読み込み直す
         private void settingButton_Click(object sender, EventArgs e)
         {
-            using (var loginForm = new LoginForm() { formFlag = false })
+            using (var loginForm = new LoginForm() { openedAtStartup = false })
             {
                 if (loginForm.ShowDialog(this) == DialogResult.OK)
                 {

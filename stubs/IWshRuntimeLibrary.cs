@@ -1,6 +1,6 @@
 // Stand-in for the Windows Script Host COM interop (IWshRuntimeLibrary), for the build only:
-// Mono has no COM, so Program.shutcaut can't create a real shortcut here. Only the members
-// that shutcaut calls are declared.
+// Mono has no COM, so Program.CreateShortcut can't create a real shortcut here. Only the members
+// that CreateShortcut calls are declared.
 namespace IWshRuntimeLibrary
 {
     public interface WshShell

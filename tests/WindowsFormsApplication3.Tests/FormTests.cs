@@ -25,7 +25,7 @@ namespace WindowsFormsApplication3.Tests
             Ui.Run(() =>
             {
                 var before = Application.OpenForms.OfType<SelectFormBase>().ToList();
-                var login = new LoginForm { formFlag = true };
+                var login = new LoginForm { openedAtStartup = true };
                 login.Show();
                 login.hostNameTextBox.Text = server.Url;
                 login.userIdTextBox.Text = PacdServer.UserID;
