@@ -52,7 +52,7 @@ namespace WindowsFormsApplication3
         #endregion
 
         private string[] lines;
-        public string EroorMessage;
+        public string ErrorMessage;
         private static int csv_file_gyou;
 
         private void Log(string message)
@@ -83,14 +83,14 @@ namespace WindowsFormsApplication3
                 return "NG";
             }
 
-            getcanmHeader();
+            getHeader();
 
 
 
             if (nameseiColumn != null && namemaiColumn != null)
             {
                 Log(nameseiColumn.Value.ToString());
-                _filetype = "getcanmHeader";
+                _filetype = "getHeader";
                 return "OK";
             }
             else
@@ -98,16 +98,16 @@ namespace WindowsFormsApplication3
                 excelLineArray = new List<string>();//utf8
                 csvopen_check("UTF8");
 
-                getcanmHeader();
+                getHeader();
 
-                string[] communId = excelLineArray[0].Split(',');
-                int test1 = Array.IndexOf(communId, "氏名（姓）");
-                int test2 = Array.IndexOf(communId, "氏名（名）");
+                string[] headers = excelLineArray[0].Split(',');
+                int nameseiIndex = Array.IndexOf(headers, "氏名（姓）");
+                int namemaiIndex = Array.IndexOf(headers, "氏名（名）");
 
-                if (test1 != -1 && test2 != -1)
+                if (nameseiIndex != -1 && namemaiIndex != -1)
                 {
                     Log(nameseiColumn.Value.ToString());
-                    _filetype = "getcanmHeader";
+                    _filetype = "getHeader";
                     return "OK";
                 }
                 else
@@ -117,12 +117,12 @@ namespace WindowsFormsApplication3
                     excelLineArray = new List<string>();//"shift-jis　ヘッダー
                     csvopen_check("Shift_JIS");
 
-                    getdouquoHwader();
+                    getQuotedHeader();
 
                     if (nameseiColumn != null && namemaiColumn != null)
                     {
                         Log(nameseiColumn.Value.ToString());
-                        _filetype = "getdouquoHwader";
+                        _filetype = "getQuotedHeader";
                         return "OK";
                     }
 
@@ -132,12 +132,12 @@ namespace WindowsFormsApplication3
 
                         csvopen_check("UTF8");
 
-                        getdouquoHwader();
+                        getQuotedHeader();
 
                         if (nameseiColumn != null && namemaiColumn != null)
                         {
                             Log(nameseiColumn.Value.ToString());
-                            _filetype = "getdouquoHwader";
+                            _filetype = "getQuotedHeader";
                             return "OK";
                         }
                         else
@@ -154,17 +154,14 @@ namespace WindowsFormsApplication3
         private bool csvopen_check(string Encoding_type)
         {
             TextFieldParser parser = null;
-            OpenFileDialog dialog = new OpenFileDialog();
-            dialog.FileName = excelPath;
-            dialog.DefaultExt = "*.*";
 
             if (Encoding_type != "UTF8")
             {
-                parser = new TextFieldParser(dialog.FileName, Encoding.GetEncoding("Shift_JIS"));
+                parser = new TextFieldParser(excelPath, Encoding.GetEncoding("Shift_JIS"));
             }
             else
             {
-                parser = new TextFieldParser(dialog.FileName, Encoding.UTF8);
+                parser = new TextFieldParser(excelPath, Encoding.UTF8);
             }
 
             parser.TextFieldType = FieldType.Delimited;
@@ -182,7 +179,7 @@ namespace WindowsFormsApplication3
             {
                 try
                 {
-                    csv_file_gyou = File.ReadAllLines(dialog.FileName).Length-1;
+                    csv_file_gyou = File.ReadAllLines(excelPath).Length-1;
                 }
                 catch (System.IO.IOException)
                 {
@@ -205,7 +202,7 @@ namespace WindowsFormsApplication3
             return true;
         }
 
-        private void getcanmHeader()
+        private void getHeader()
         {
 
             string[] csvrow1 = excelLineArray[0].Split(',');
@@ -306,7 +303,7 @@ namespace WindowsFormsApplication3
         }
 
         //ダブルクォーテーション付きヘッダーをセット
-        private void getdouquoHwader()
+        private void getQuotedHeader()
         {
 
             string[] csvrow1 = excelLineArray[0].Split(',');
@@ -427,13 +424,13 @@ namespace WindowsFormsApplication3
         {
             bool returnvalue = true;
 
-            if (_filetype != "getdouquoHwader")
+            if (_filetype != "getQuotedHeader")
             {
-                getcanmHeader();
+                getHeader();
             }
             else
             {
-                getdouquoHwader();
+                getQuotedHeader();
             }
 
 
@@ -455,13 +452,13 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "氏名（姓）/（名）");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "氏名（姓）/（名）");
                     }
                     else if (1 == (txt1.Length))
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}が未入力です。\n", line, "氏名（姓）/（名）");
+                        ErrorMessage += string.Format("{0,4}行目：{1}が未入力です。\n", line, "氏名（姓）/（名）");
                     }
 
                 }
@@ -491,7 +488,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "氏名読み（姓）/（名）");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "氏名読み（姓）/（名）");
                     }
                 }
 
@@ -506,7 +503,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "TEL(A)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "TEL(A)");
                     }
                 }
 
@@ -521,7 +518,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "携帯(B)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "携帯(B)");
                     }
                 }
 
@@ -536,7 +533,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "携帯(A)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "携帯(A)");
                     }
                 }
 
@@ -551,7 +548,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "FAX(A)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "FAX(A)");
                     }
                 }
 
@@ -564,7 +561,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "電子メール(A)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "電子メール(A)");
                     }
                 }
 
@@ -577,7 +574,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "電子メール(B)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "電子メール(B)");
                     }
                 }
 
@@ -590,7 +587,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "社名");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "社名");
                     }
                 }
 
@@ -606,7 +603,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "社名読み");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "社名読み");
                     }
                 }
 
@@ -621,7 +618,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "TEL(B)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は20文字まで登録可能です。\n", line, "TEL(B)");
                     }
                 }
 
@@ -634,7 +631,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は10文字まで登録可能です。\n", line, "〒(A)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は10文字まで登録可能です。\n", line, "〒(A)");
                     }
                 }
 
@@ -658,7 +655,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所(A)(都道府県)/(市区町村)/(番地)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所(A)(都道府県)/(市区町村)/(番地)");
                     }
                 }
 
@@ -671,7 +668,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所2(A)(ビル名等)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所2(A)(ビル名等)");
                     }
                 }
 
@@ -684,7 +681,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "所属");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "所属");
                     }
                 }
 
@@ -697,7 +694,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は10文字まで登録可能です。\n", line, "〒(B)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は10文字まで登録可能です。\n", line, "〒(B)");
                     }
                 }
 
@@ -721,7 +718,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所(B)(都道府県)/(市区町村)/(番地)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所(B)(都道府県)/(市区町村)/(番地)");
                     }
                 }
 
@@ -734,7 +731,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所2(B)(ビル名等)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "住所2(B)(ビル名等)");
                     }
                 }
 
@@ -747,7 +744,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "役職");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は50文字まで登録可能です。\n", line, "役職");
                     }
                 }
 
@@ -760,7 +757,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は200文字まで登録可能です。\n", line, "URL(A)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は200文字まで登録可能です。\n", line, "URL(A)");
                     }
                 }
 
@@ -773,7 +770,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は200文字まで登録可能です。\n", line, "URL(B)");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は200文字まで登録可能です。\n", line, "URL(B)");
                     }
                 }
 
@@ -786,7 +783,7 @@ namespace WindowsFormsApplication3
                     {
                         returnvalue = false;
 
-                        EroorMessage += string.Format("{0,4}行目：{1}は500文字まで登録可能です。\n", line, "メモ");
+                        ErrorMessage += string.Format("{0,4}行目：{1}は500文字まで登録可能です。\n", line, "メモ");
                     }
                 }
             }

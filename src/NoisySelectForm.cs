@@ -49,7 +49,7 @@ namespace WindowsFormsApplication3
                 }
                 if (!csvChecker.column_value())
                 {
-                    MessageBox.Show(csvChecker.EroorMessage, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(csvChecker.ErrorMessage, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }

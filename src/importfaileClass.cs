@@ -61,7 +61,6 @@ namespace WindowsFormsApplication3
 
         System.Collections.ArrayList excelLineArray = new System.Collections.ArrayList();
         PACASettings settings = new PACASettings();
-        string AppsPath = System.Windows.Forms.Application.StartupPath + @"\paca-settings.bin";
         System.Text.Encoding sjisEnc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
         public void ExcelClass(string excelPath, string commonId,string adddirectorytype)
@@ -72,54 +71,50 @@ namespace WindowsFormsApplication3
             imagePath = excelPath.Substring(0, excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + @"\img";
 
             csvopen_check("Shift_JIS");
-            getcanmHeader();
+            getHeader();
             if (nameseiColumn.HasValue && namemaiColumn.HasValue)
             {
-                _filetype = "getcanmHeader";
+                _filetype = "getHeader";
                 return;
             }
 
 
             excelLineArray = new System.Collections.ArrayList();
             csvopen_check("UTF8");
-            getcanmHeader();
+            getHeader();
             if (nameseiColumn.HasValue && namemaiColumn.HasValue)
             {
-                _filetype = "getcanmHeader";
+                _filetype = "getHeader";
                 return;
             }
 
             excelLineArray = new System.Collections.ArrayList();
             csvopen_check("Shift_JIS");
-            getdouquoHwader();
+            getQuotedHeader();
             if (nameseiColumn.HasValue && namemaiColumn.HasValue)
             {
-                _filetype = "getdouquoHwader";
+                _filetype = "getQuotedHeader";
                 return;
             }
 
             excelLineArray = new System.Collections.ArrayList();
             csvopen_check("UTF8");
-            getdouquoHwader();
+            getQuotedHeader();
             if (nameseiColumn.HasValue && namemaiColumn.HasValue)
             {
-                _filetype = "getdouquoHwader";
+                _filetype = "getQuotedHeader";
             }
         }
 
         private void csvopen_check(string Encoding_type)
         {
-            var openFileDialog = new OpenFileDialog();
-            openFileDialog.FileName = excelPath;
-            openFileDialog.DefaultExt = "*.*";
-
             TextFieldParser myparser;
             if (Encoding_type != "UTF8")
             {
-                myparser = new TextFieldParser(openFileDialog.FileName, System.Text.Encoding.GetEncoding("Shift_JIS"));
+                myparser = new TextFieldParser(excelPath, System.Text.Encoding.GetEncoding("Shift_JIS"));
             }
             else
-                myparser = new TextFieldParser(openFileDialog.FileName, System.Text.Encoding.UTF8);
+                myparser = new TextFieldParser(excelPath, System.Text.Encoding.UTF8);
 
             myparser.TextFieldType = FieldType.Delimited;
             myparser.SetDelimiters(",");
@@ -135,7 +130,7 @@ namespace WindowsFormsApplication3
 
         }
 
-        private void getcanmHeader()
+        private void getHeader()
         {
             string[] headers = excelLineArray[0].ToString().Split(',');
 
@@ -232,7 +227,7 @@ namespace WindowsFormsApplication3
             }
         }
 
-        private void getdouquoHwader()
+        private void getQuotedHeader()
         {
             String[] headers = excelLineArray[0].ToString().Split(',');
 
@@ -334,10 +329,10 @@ namespace WindowsFormsApplication3
         public string BizCardFilePath { get; set; }
         public MultipartFormDataContent GetBizCardDataList(string importPath,string servertype)
         {
-            if(_filetype!="getdouquoHwader")
-                getcanmHeader();
+            if(_filetype!="getQuotedHeader")
+                getHeader();
             else
-                getdouquoHwader();
+                getQuotedHeader();
 
             MultipartFormDataContent MyMultipartFormData = new MultipartFormDataContent();
        
@@ -580,7 +575,7 @@ namespace WindowsFormsApplication3
         {
             // 上記パスに存在するバイナリファイルから
             //  設定情報を取得します
-            byte[] byteLoad = File.ReadAllBytes(AppsPath);
+            byte[] byteLoad = File.ReadAllBytes(AppConstants.ApplicationPropertyPath);
             for (int i = 0; i < byteLoad.Length; i++)
             {
                 byteLoad[i] ^= 0x35; /* キー0x35で復号 */

@@ -49,7 +49,7 @@ namespace WindowsFormsApplication3.Tests
                 var checker = new CsvCheckerClass();
                 Assert.Equal("OK", checker.ExcelClass(csv));
 
-                Assert.True(checker.column_value(), checker.EroorMessage);
+                Assert.True(checker.column_value(), checker.ErrorMessage);
             });
         }
 
@@ -69,7 +69,7 @@ namespace WindowsFormsApplication3.Tests
                 Assert.Equal("OK", checker.ExcelClass(csv));
 
                 Assert.False(checker.column_value());
-                Assert.Equal("   2行目：氏名（姓）/（名）は50文字まで登録可能です。\n   3行目：氏名（姓）/（名）が未入力です。\n", checker.EroorMessage);
+                Assert.Equal("   2行目：氏名（姓）/（名）は50文字まで登録可能です。\n   3行目：氏名（姓）/（名）が未入力です。\n", checker.ErrorMessage);
             });
         }
     }
