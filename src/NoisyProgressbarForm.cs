@@ -22,17 +22,15 @@ namespace WindowsFormsApplication3
     /// </summary>
     public class NoisyProgressbarForm : Form
     {
-        private int progresbar_max;
-        private int resltok;
-        private int resltng;
+        private int progressBarMax;
+        private int resultOk;
+        private int resultNg;
         private bool ConfirmationWizard;//確認ウィザードが呼び出されているか
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.ProgressBar progressBar1;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Button button1;
         public AuthInfo authInfo { get; set; }
-
-        private static string Log_Tag = "NoisyProgressbarForm: ";
 
         /// <summary>
         /// These fields are static, so every instance shares them, and each new form overwrites the
@@ -77,21 +75,21 @@ namespace WindowsFormsApplication3
         }
 
         //取り込み結果を送信する
-        internal async void ProgresfileSend()
+        internal async void ProgressFileSend()
         {
             importfail.ExcelClass(_importPath, _commonId, _adddirectorytype);
 
             // The header line is not counted, so a file of a header and 10 records gives 10 records
             // to send and a progress maximum of 10.
-            progresbar_max = importfail.lastRow - 1;
+            progressBarMax = importfail.lastRow - 1;
 
             // プログレスバーの初期設定 
             this.progressBar1.Minimum = 0;
-            this.progressBar1.Maximum = progresbar_max;
+            this.progressBar1.Maximum = progressBarMax;
             this.progressBar1.Value = 0;
 
             // プログレス実行 
-            for (int i = 1; i <= progresbar_max; i++)
+            for (int i = 1; i <= progressBarMax; i++)
             {
                 Logs.debug($"現在のカウント: {i}");
 
@@ -110,7 +108,7 @@ namespace WindowsFormsApplication3
                 }
 
                 //最終ループ時に閉じるボタンを押下禁止にする
-                if (i == progresbar_max)
+                if (i == progressBarMax)
                 {
                     // On the last record the cancel button is disabled, so no cancel can start
                     // after the final send.
@@ -128,17 +126,16 @@ namespace WindowsFormsApplication3
 
                 // Any response that contains "Exception" after its first character counts as a
                 // failure and is not parsed as JSON.
-                var exception = message.IndexOf("Exception");
-                if (0 < exception)
+                if (0 < message.IndexOf("Exception"))
                 {
-                    resltng += 1;
+                    resultNg += 1;
                 }
                 else
                 {
                     var response = JsonConvert.DeserializeObject<Account>(message);
                     if (response.result == "OK")
                     {
-                        resltok += 1;
+                        resultOk += 1;
 
 
                         // The per-record file is deleted only after the server answers OK; a
@@ -150,13 +147,13 @@ namespace WindowsFormsApplication3
                     }
                     else
                     {
-                        resltng += 1;
+                        resultNg += 1;
                     }
                 }
 
                 // プログレスバーに現在の進捗状況をセット
                 this.progressBar1.Value = i;
-                label1.Text = string.Format("{0,4}件目 / {1,4}件中", i.ToString(), progresbar_max);
+                label1.Text = string.Format("{0,4}件目 / {1,4}件中", i, progressBarMax);
                 this.Update();
                 await Task.Delay(1000);
             }
@@ -167,10 +164,10 @@ namespace WindowsFormsApplication3
             label1.Update();
             this.button1.Visible = false;
 
-            MessageBox.Show("成　功：" + string.Format("{0,4}", resltok) + "/" + string.Format("{0,4}", progresbar_max) + "\n失　敗：" + string.Format("{0,4}", resltng) + "/" + string.Format("{0,4}", progresbar_max), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+            MessageBox.Show("成　功：" + string.Format("{0,4}", resultOk) + "/" + string.Format("{0,4}", progressBarMax) + "\n失　敗：" + string.Format("{0,4}", resultNg) + "/" + string.Format("{0,4}", progressBarMax), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 
             //送信する際の一時ファイル削除処理
-            if (progresbar_max == resltok)
+            if (progressBarMax == resultOk)
             {
                System.IO.File.Delete(_importPath);
             }
@@ -182,21 +179,21 @@ namespace WindowsFormsApplication3
         }
 
         //名刺をスキャンして作成された取り込み結果送信する
-        internal async void ProgresfolderSend()
+        internal async void ProgressFolderSend()
         {
             // Only the top folder is searched; the image count sets the progress maximum, and an
             // empty folder skips the loop straight to the result box.
             var files = _importPath.GetFilesByExtensions(System.IO.SearchOption.TopDirectoryOnly, AppConstants.ImageFileExtensions).ToArray();
 
-            progresbar_max = files.Length;
+            progressBarMax = files.Length;
 
             // プログレスバーの初期設定 
             this.progressBar1.Minimum = 0;
-            this.progressBar1.Maximum = progresbar_max;
+            this.progressBar1.Maximum = progressBarMax;
             this.progressBar1.Value = 0;
 
             // プログレス実行 
-            for (int i = 1; i <= progresbar_max; i++)
+            for (int i = 1; i <= progressBarMax; i++)
             {
 
                 //キャンセルトークンにキャンセルされているか確認する
@@ -211,7 +208,7 @@ namespace WindowsFormsApplication3
                 }
 
                 //最終ループ時に閉じるボタンを押下禁止にする
-                if (i == progresbar_max)
+                if (i == progressBarMax)
                 {
                     this.button1.Enabled = false;
                 }
@@ -264,17 +261,17 @@ namespace WindowsFormsApplication3
                 // deleted.
                 if (AppCommon.IsResultOK(message))
                 {
-                    resltok += 1;
+                    resultOk += 1;
                     File.Delete(files[i - 1]);
                 }
                 else
                 {
-                    resltng += 1;
+                    resultNg += 1;
                 }
 
                 // プログレスバーに現在の進捗状況をセット
                 this.progressBar1.Value = i;
-                label1.Text = string.Format("{0,4}件目 / {1,4}件中", i.ToString(), progresbar_max);
+                label1.Text = string.Format("{0,4}件目 / {1,4}件中", i, progressBarMax);
                 this.Update();
                 await Task.Delay(1000);
             }
@@ -285,7 +282,7 @@ namespace WindowsFormsApplication3
             label1.Update();
             this.button1.Visible = false;
 
-            MessageBox.Show("成　功：" + string.Format("{0,4}", resltok) + "/" + string.Format("{0,4}", progresbar_max) + "\n失　敗：" + string.Format("{0,4}", resltng) + "/" + string.Format("{0,4}", progresbar_max), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly);
+            MessageBox.Show("成　功：" + string.Format("{0,4}", resultOk) + "/" + string.Format("{0,4}", progressBarMax) + "\n失　敗：" + string.Format("{0,4}", resultNg) + "/" + string.Format("{0,4}", progressBarMax), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly);
 
             this.Dispose();
             this.Close();
@@ -318,7 +315,7 @@ namespace WindowsFormsApplication3
 
                 // The unsent count is whatever has been neither counted as success nor as failure,
                 // for example 10 - 4 - 1 = 5.
-                MessageBox.Show("成　功：" + string.Format("{0,4}", resltok) + "/" + string.Format("{0,4}", progresbar_max) + "\n失　敗：" + string.Format("{0,4}", resltng) + "/" + string.Format("{0,4}", progresbar_max) + "\n未送信：" + string.Format("{0,4}", progresbar_max - resltok - resltng) + "/" + string.Format("{0,4}", progresbar_max), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly);
+                MessageBox.Show("成　功：" + string.Format("{0,4}", resultOk) + "/" + string.Format("{0,4}", progressBarMax) + "\n失　敗：" + string.Format("{0,4}", resultNg) + "/" + string.Format("{0,4}", progressBarMax) + "\n未送信：" + string.Format("{0,4}", progressBarMax - resultOk - resultNg) + "/" + string.Format("{0,4}", progressBarMax), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly);
 
                 this.Dispose();
                 this.Close();
@@ -358,7 +355,7 @@ namespace WindowsFormsApplication3
                         label1.Text = "キャンセルしました。";
                         label1.Update();
 
-                        MessageBox.Show("成　功：" + string.Format("{0,4}", resltok) + "/" + string.Format("{0,4}", progresbar_max) + "\n失　敗：" + string.Format("{0,4}", resltng) + "/" + string.Format("{0,4}", progresbar_max) + "\n未送信：" + string.Format("{0,4}", progresbar_max - resltok - resltng) + "/" + string.Format("{0,4}", progresbar_max), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                        MessageBox.Show("成　功：" + string.Format("{0,4}", resultOk) + "/" + string.Format("{0,4}", progressBarMax) + "\n失　敗：" + string.Format("{0,4}", resultNg) + "/" + string.Format("{0,4}", progressBarMax) + "\n未送信：" + string.Format("{0,4}", progressBarMax - resultOk - resultNg) + "/" + string.Format("{0,4}", progressBarMax), "結果", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 
                         this.Dispose();
                         this.Close();

@@ -59,11 +59,11 @@ namespace WindowsFormsApplication3
             progressbarForm.Show();
             if (fileRadioButton.Checked)
             {
-                progressbarForm.ProgresfileSend();
+                progressbarForm.ProgressFileSend();
             }
             else
             {
-                progressbarForm.ProgresfolderSend();
+                progressbarForm.ProgressFolderSend();
             }
         }
 

@@ -87,7 +87,7 @@ namespace WindowsFormsApplication3
             this.Name = "SilentProgressbarForm";
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.SilentProgressbarForm_FormClosing);
-            this.Load += new System.EventHandler(this.SilentSendForm_Load);
+            this.Load += new System.EventHandler(this.SilentProgressbarForm_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 

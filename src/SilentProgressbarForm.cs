@@ -18,8 +18,8 @@ namespace WindowsFormsApplication3
 
         System.Threading.CancellationTokenSource tokenSource = new System.Threading.CancellationTokenSource();
 
-        int progresbar_max;
-        int resltok, resltng;
+        int progressBarMax;
+        int resultOk, resultNg;
 
         private static string _commonid;
         private static string _adddirectorytype;
@@ -31,8 +31,8 @@ namespace WindowsFormsApplication3
         /// <summary>
         /// コンストラクタ
         /// </summary>
-        /// <param name="agrs"></param>
-        public SilentProgressbarForm(string[] agrs, string CommonID, string AddDirectoryType, string ServerType, string manualOcr, string ocrLanguage)
+        /// <param name="args"></param>
+        public SilentProgressbarForm(string[] args, string CommonID, string AddDirectoryType, string ServerType, string manualOcr, string ocrLanguage)
         {
             InitializeComponent();
             this.Text = "送信";
@@ -45,13 +45,13 @@ namespace WindowsFormsApplication3
             flgManualOcr = manualOcr;
             flgOcrLanguage = ocrLanguage;
 
-            this.postdata = agrs;
+            this.postdata = args;
             // args[0] is not a file to send, so files are indices 1..Length-1 and the count is
             // Length-1. Example: 4 args give 3 files and Maximum 3.
-            this.progresbar_max = agrs.Length - 1;
+            this.progressBarMax = args.Length - 1;
 
             progressBar1.Minimum = 0;
-            progressBar1.Maximum = this.progresbar_max;
+            progressBar1.Maximum = this.progressBarMax;
             progressBar1.Value = 0;
 
             label1.Text = "処理中";
@@ -64,14 +64,10 @@ namespace WindowsFormsApplication3
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SilentSendForm_Load(object sender, EventArgs e)
+        private void SilentProgressbarForm_Load(object sender, EventArgs e)
         {
-            // These flags are computed but not used; ProgresSend reads the static fields directly.
-            var ocrMessage = flgManualOcr != string.Empty;
-            var ocrLanguage = flgOcrLanguage != string.Empty;
-
             //サイトの送信処理メソッド
-            ProgresSend();
+            ProgressSend();
 
         }
 
@@ -79,13 +75,13 @@ namespace WindowsFormsApplication3
         /// async void: exceptions such as a missing file or a null authInfo are not caught here and
         /// end up on the UI thread.
         /// </summary>
-        private async void ProgresSend()
+        private async void ProgressSend()
         {
             // This is the same array reference at first; successful sends swap in shorter copies,
             // while postdata keeps every path for indexing.
             postdata_change = postdata;
 
-            for (int n = 1; n <= progresbar_max; n++)
+            for (int n = 1; n <= progressBarMax; n++)
             {
                 try
                 {
@@ -105,8 +101,8 @@ namespace WindowsFormsApplication3
 
                 // Only cloud servers with personal directories use the personal ID field name;
                 // every other combination uses the common one.
-                string commonid = (_servertype == "cloud") && (_adddirectorytype == "personal") ? "personalDirectoryNameId" : "commonDirectoryNameId";
-                multipartContent.Add(new StringContent(_commonid), commonid);
+                string dirKey = (_servertype == "cloud") && (_adddirectorytype == "personal") ? "personalDirectoryNameId" : "commonDirectoryNameId";
+                multipartContent.Add(new StringContent(_commonid), dirKey);
                 multipartContent.Add(new StringContent("true"), "ocrFlag");
                 multipartContent.Add(new StringContent("false"), "divideImage");
 
@@ -132,9 +128,9 @@ namespace WindowsFormsApplication3
                 string _disposition = "form-data; name=\"bigImage\"; filename=\"" + _filename + "\"";
                 // The header is rebuilt with one char per UTF-8 byte, so non-ASCII file names are
                 // sent as raw UTF-8 bytes rather than being encoded again.
-                Byte[] sjisbyte = System.Text.Encoding.UTF8.GetBytes(_disposition);
+                Byte[] utf8Bytes = System.Text.Encoding.UTF8.GetBytes(_disposition);
                 _disposition = "";
-                foreach (Byte b in sjisbyte)
+                foreach (Byte b in utf8Bytes)
                 {
                     _disposition += (((Char)b).ToString());
                 }
@@ -148,7 +144,7 @@ namespace WindowsFormsApplication3
                 if (AppCommon.IsResultOK(response))
                 {
                     //送信が成功した場合
-                    resltok ++;
+                    resultOk ++;
                     // The local file is deleted only after the server accepts it; a failed upload
                     // keeps it for another run.
                     System.IO.File.Delete(postdata[n]);
@@ -162,12 +158,12 @@ namespace WindowsFormsApplication3
                 else
                 {
                     //送信が失敗した場合
-                    resltng++;
+                    resultNg++;
                 }
                 progressBar1.Value=n;
                 progressBar1.Update();
                 // Example: the 2nd of 10 files shows "   2件目 /   10件中".
-                label1.Text = string.Format("{0,4}件目 / {1,4}件中",n.ToString(),progresbar_max);
+                label1.Text = string.Format("{0,4}件目 / {1,4}件中",n,progressBarMax);
                 label1.Update();
 
                 // One-second pause between uploads; the UI thread stays free during the wait.
@@ -180,7 +176,7 @@ namespace WindowsFormsApplication3
 
             // DefaultDesktopOnly shows the result on the active desktop even when this form is not
             // in front.
-            MessageBox.Show(string.Format("成　功：{0,4}/{2,4}\n失　敗：{1,4}/{2,4}", resltok, resltng,progresbar_max),
+            MessageBox.Show(string.Format("成　功：{0,4}/{2,4}\n失　敗：{1,4}/{2,4}", resultOk, resultNg,progressBarMax),
                                                 "結果",
                                                 MessageBoxButtons.OK,
                                                 MessageBoxIcon.Asterisk,
@@ -198,7 +194,7 @@ namespace WindowsFormsApplication3
                 tokenSource.Cancel();
                 // Files not sent = total - successes - failures. Example: 10 files, 3 OK, 1 NG
                 // gives 6 not sent.
-                MessageBox.Show(string.Format("成　功：{0,4}/{3,4}\n失　敗：{1,4}/{3,4}\n未送信：{2,4}/{3,4}", resltok, resltng, progresbar_max - resltok - resltng, progresbar_max),
+                MessageBox.Show(string.Format("成　功：{0,4}/{3,4}\n失　敗：{1,4}/{3,4}\n未送信：{2,4}/{3,4}", resultOk, resultNg, progressBarMax - resultOk - resultNg, progressBarMax),
                                                 "結果",
                                                 MessageBoxButtons.OK,
                                                 MessageBoxIcon.Asterisk);
@@ -229,7 +225,7 @@ namespace WindowsFormsApplication3
                     if (MessageBox.Show("インポートを中止しますか？", "確認", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.OK)
                     {
                         tokenSource.Cancel();
-                        MessageBox.Show(string.Format("成　功：{0,4}/{3,4}\n失　敗：{1,4}/{3,4}\n未送信：{2,4}/{3,4}", resltok, resltng, progresbar_max - resltok - resltng, progresbar_max),
+                        MessageBox.Show(string.Format("成　功：{0,4}/{3,4}\n失　敗：{1,4}/{3,4}\n未送信：{2,4}/{3,4}", resultOk, resultNg, progressBarMax - resultOk - resultNg, progressBarMax),
                                                         "結果",
                                                         MessageBoxButtons.OK, 
                                                         MessageBoxIcon.Asterisk);

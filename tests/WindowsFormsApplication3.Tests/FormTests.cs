@@ -155,7 +155,7 @@ namespace WindowsFormsApplication3.Tests
                     {
                         var folderForm = new NoisyProgressbarForm("c1", "common", folder, "cloud", "", "false", "", "") { authInfo = authInfo };
                         folderForm.Show();
-                        folderForm.ProgresfolderSend();
+                        folderForm.ProgressFolderSend();
                         Ui.Pump(() => folderForm.IsDisposed);
                         Assert.True(File.Exists(image), "the folder send deleted a refused image");
 
