@@ -430,8 +430,8 @@ namespace WindowsFormsApplication3
 
             if (companyPhoneNumber != null)
             {
-                var telL = new Regex("[^0-9#*,;\\-]").Replace(data[companyPhoneNumber.Value], @"");
-                MyMultipartFormData.Add(new StringContent(telL), @"companyPhoneNumber");
+                var companyTel = new Regex("[^0-9#*,;\\-]").Replace(data[companyPhoneNumber.Value], @"");
+                MyMultipartFormData.Add(new StringContent(companyTel), @"companyPhoneNumber");
             }
 
             if (departmentNameColumn != null)
